@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.DataAccessor;
 using TorneTec.Hbc.Data.Management;
-using TorneTec.Hbc.Data.Object;
-using TorneTec.Hbc.Data.Visualization;
 using TorneTec.Hbc.Data.Helpers.Function;
 using TorneTec.Hbc.Data.Helpers.DataAccessor;
-using TorneTec.Hbc.Data.Helpers.DataMapper;
 using torneTec.Common.Foundation.FundamentalTypes;
 
 

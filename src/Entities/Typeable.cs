@@ -1,21 +1,13 @@
 using TorneTec.Hbc.Data.Management;
-using torneTec.EIF.Container.Interface;
 using torneTec.Common.Foundation.FundamentalTypes;
 using TorneTec.Hbc.Data;
 using System.Collections;
 using torneTec.EIF.Action;
-using torneTec.Common.Foundation.BasicDataStructureInterfaces.ArithmeticType;
 using TorneTec.Hbc.Data.Helpers.DataAccessor;
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using TorneTec.Hbc.Data.Helpers.Function;
-using torneTec.EIF.Datamanager.Base.Constants.Properties;
-using torneTec.EIF.Datamanager.Base.Util.Action;
-using torneTec.EIF.Datamanager.Base.Constants.Attributes;
 using System;
-using TorneTec.Hbc.Data.Helpers.MemberKey;
-using TorneTec.Hbc.Data.Helpers.Relation;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
-using TorneTec.Hbc.Data.Helpers.DataOperation;
 using torneTec.Common.Foundation.BasicDataStructureInterfaces.ValueType;
 
 namespace torneTec.EIF.Datamanager.Base.Entities {

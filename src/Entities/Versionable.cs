@@ -2,13 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.DataAccessor;
 using TorneTec.Hbc.Data.Management;
-using TorneTec.Hbc.Data.Object;
-using TorneTec.Hbc.Data.Visualization;
 using TorneTec.Hbc.Data.Helpers.Function;
 using TorneTec.Hbc.Data.Helpers.DataAccessor;
-using TorneTec.Hbc.Data.Helpers.DataMapper;
 using torneTec.Common.Foundation.FundamentalTypes;
 
 namespace torneTec.EIF.Datamanager.Base.Entities

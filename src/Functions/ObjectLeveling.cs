@@ -2,22 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.Helpers.ChangeNotification;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
-using torneTec.Common.Foundation.BasicDataStructures.Forest;
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using torneTec.Common.Foundation.FundamentalTypes;
-using torneTec.EIF.Container.Interface;
-using torneTec.EIF.Container.SyncContext;
-using torneTec.EIF.Messages.Definitions.Types;
-using torneTec.EIF.Datamanager.Base.RelationOp;
 using torneTec.EIF.Datamanager.Base.DataAccessor;
-using torneTec.EIF.Datamanager.Base.DataSource;
-using torneTec.EIF.Datamanager.Base.Extensions;
 using torneTec.EIF.Datamanager.Base.Relation;
-using torneTec.EIF.Datamanager.Base.Util;
-using torneTec.EIF.Datamanager.Base.Constants.Relations;
-using torneTec.EIF.Datamanager.Base.Enum;
 
 namespace torneTec.EIF.Datamanager.Base.Functions {
 /// <summary>

@@ -9,16 +9,12 @@ using TorneTec.Hbc.Data.Helpers.Misc;
 using TorneTec.Hbc.Data.Management;
 using TorneTec.Hbc.Data;
 
-using torneTec.DataAccessHelpers.ObjectSet;
-using torneTec.EIF.Generator;
 using torneTec.EIF.Messages.Definitions.Interfaces;
 using torneTec.EIF.Tools;
-using torneTec.EIF.DataAccess.Base;
 
 #if COMPAT_EIF_1_0
 using torneTec.EIF.Datamanager.Base.Relation;
 #else
-using torneTec.EIF.DataHelpers.Base;
 #endif
 
 #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using torneTec.Common.Foundation.BasicDataStructures.Property;
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 
 using TorneTec.Hbc.Data;
@@ -10,7 +9,6 @@ using TorneTec.Hbc.Data.Helpers.DataAccessor;
 using TorneTec.Hbc.Data.Helpers.Function;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
 using TorneTec.Hbc.Data.Helpers.Misc;
-using TorneTec.Hbc.Data.Properties;
 using TorneTec.Hbc.Data.Management;
 
 using torneTec.EIF.Tools;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 
 using TorneTec.Hbc.Data;
-using TorneTec.Hbc.Data.Helpers.PropertyReference;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
-using TorneTec.Common.Foundation.BasicDataStructureInterfaces;
 using Forest = System.Collections.Generic.IEnumerable<TorneTec.Hbc.Data.IObjectBase>;
 using TorneTec.Hbc.Data.Helpers.Misc;
 

@@ -6,7 +6,6 @@ using TorneTec.Hbc.Data;
 
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 
-using TorneTec.EntityAccess;
 using TorneTec.Hbc.Data.Helpers.Misc;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
 

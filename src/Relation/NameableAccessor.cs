@@ -1,5 +1,3 @@
-using TorneTec.Hbc.Data.Helpers.Relation;
-using torneTec.EIF.Container.Interface;
 using torneTec.Common.Foundation.FundamentalTypes;
 using TorneTec.Hbc.Data.Helpers.Function;
 using TorneTec.Hbc.Data.Helpers.DataAccessor;

@@ -4,7 +4,6 @@ using System.Collections;
 
 using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
-using TorneTec.Common.Foundation.BasicDataStructureInterfaces;
 using Forest = System.Collections.Generic.IEnumerable<TorneTec.Hbc.Data.IObjectBase>;
 
 using torneTec.EIF.Tools;

@@ -3,12 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using torneTec.EIF.ActionProcessor;
 using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Management;
-using torneTec.EIF.Messages.Definitions.Parser;
 using torneTec.EIF.Tools;
-using torneTec.EIF.Tools.Base;
 
 namespace torneTec.EIF.Datamanager.Base.Relation {
 	#region Get Accessor from Accessor Factory Methods

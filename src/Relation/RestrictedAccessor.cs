@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using TorneTec.EIF.CommonLibrary.DataHandling;
 using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Helpers.Misc;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;

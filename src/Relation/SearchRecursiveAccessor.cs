@@ -10,9 +10,6 @@ using System.Linq;
 using TorneTec.Hbc.Data.Helpers.Misc;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
 using TorneTec.Hbc.Data;
-using TorneTec.Common.Diagnostics;
-using torneTec.DataAccessHelpers.ObjectSet;
-using torneTec.EIF.Container;
 using torneTec.EIF.Messages.Definitions.Interfaces;
 using torneTec.EIF.Tools;
 using torneTec.EIF.Messages.Definitions;
@@ -36,6 +33,10 @@ public class SearchRecursiveAccessor : DecoratorRelationAccessor
     Func<bool> ProvideFlushFunctor;
     IFMessagesProgress iMessageProgress;
     RecursionSearch RecursionSearchObject;
+    /// <summary>
+    /// Progress sink used when the handle holds none.
+    /// </summary>
+    static IFMessagesProgress IFMessagesProgressDefault = new MessagesProgressDefault();
     /// <summary>
     /// Each row is one accepted argument list; the index returned by the schema check selects the
     /// matching case below, so rows must stay in the same order as the cases.

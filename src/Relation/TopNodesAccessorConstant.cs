@@ -9,8 +9,6 @@ using System.Collections.Generic;
 using TorneTec.Hbc.Data.Helpers.Misc;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
 using TorneTec.Hbc.Data;
-using TorneTec.Common.Diagnostics;
-using torneTec.DataAccessHelpers.ObjectSet;
 using System.Linq;
 
 #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TorneTec.Hbc.Data.Visualization;
 using TorneTec.Hbc.Data;
 using torneTec.EIF.Tools;
 

@@ -794,6 +794,7 @@ namespace torneTec.EIF.Datamanager.Function
         [Flags()]
         public enum FilterFlags
         {
+            None = 0x00000000,
             First = 0x00000001,
             Second = 0x00000002,
             IntersectingSet = 0x00000010,
