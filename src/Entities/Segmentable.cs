@@ -98,9 +98,6 @@ namespace torneTec.EIF.Datamanager.Base.Entities
         
 
             retValue.ValueTypeFunction = ValueTypeFunctions<UInt64>.Instance;
-            // This replaces the Writable set above, so the provider ends up read-only even though
-            // a setter is installed.
-            retValue.SettableFunction = SettableFunctions.ReadOnly;
             return retValue;
         }
         
