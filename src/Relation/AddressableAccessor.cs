@@ -138,9 +138,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
       }
       if (!cacheChilds.ContainsKey(Address))
       {
-        // The filter calls AddressGetter a second time. A getter that returns a different value on
-        // this call stores results under the first address that were filtered by the second.
-        cacheChilds.Add(Address, Function.Addressable.GetObjects(Decorated.Children(t), iDatAddress, AddressGetter()));
+        cacheChilds.Add(Address, Function.Addressable.GetObjects(Decorated.Children(t), iDatAddress, Address));
       }
 
       return cacheChilds[Address];

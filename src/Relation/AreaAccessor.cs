@@ -87,8 +87,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
                 MoveNext = enumAlpha.MoveNext();
             }
 
-            // The stop object is appended even when it was not among the siblings.
-            if (DeliverNextObject && refObjectOmega != null)
+            if (DeliverNextObject && refObjectOmega != null && MoveNext)
                 retValue.Add(refObjectOmega);
 
             return retValue;

@@ -205,10 +205,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation {
 
 		[RelationAccessorProvider ("torneTec_EIF_Area_Objectleveling_Objectsonlowestlevel")]
 		public static IRelationAccessor AreaObjectlevelingObjectsonlowestlevelRelation (IInitializationInfo initInfo, IList args) {
-			// This entry passes 10 where every other entry passes 0 to the cache helper; the other
-			// entries give no reason to treat it differently, so keep the value as is when
-			// changing the surrounding call.
-			return RelationAccessorCache.CacheByArgumentObject ("torneTec_EIF_Area_Objectleveling_Objectsonlowestlevel", args, 10, 
+			return RelationAccessorCache.CacheByArgumentObject ("torneTec_EIF_Area_Objectleveling_Objectsonlowestlevel", args, 0, 
 			(name2, args2) => { return new AreaObjectLevelingObjectsonlowestlevel (args); });              
 		}
 
