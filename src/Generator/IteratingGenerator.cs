@@ -75,7 +75,7 @@ namespace torneTec.EIF.Datamanager.Base.Generator
             foreach (object t in iEnumerableProvider(n, args))
             {
                 //dispatch based on t and eN
-                Pair<int, IList> dispatch = Dispatcher(n, args, t, n1);
+                Pair<int, IList> dispatch = Dispatcher(n, args, t, n1++);
 
                 eN.AddRange(iGenerator.GenerateMultiple1(dispatch.First, dispatch.Second));
             }

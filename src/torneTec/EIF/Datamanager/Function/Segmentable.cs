@@ -207,7 +207,7 @@ namespace torneTec.EIF.Datamanager.Function
                                                 foundone = true;
                                                 break;
                                             }
-                                            else if (startAddress >= start) // second is concatenating first at the End. 
+                                            else if (startAddress <= start) // second is concatenating first at the End. 
                                             {
                                                 _temp_list_2.Add(o2);
                                                 EndAddress = end;
@@ -260,7 +260,7 @@ namespace torneTec.EIF.Datamanager.Function
                                                 foundone = true;
                                                 break;
                                             }
-                                            else if (start >= startAddress) // second is concatenating first at the End. 
+                                            else if (start <= startAddress) // second is concatenating first at the End. 
                                             {
                                                 _temp_list_2.Add(o1);
                                                 end = EndAddress;
@@ -439,15 +439,15 @@ namespace torneTec.EIF.Datamanager.Function
                         {
                             // This is end minus start, one less than the inclusive size. For
                             // example, [0,9] gives 9, and in container [100,200] it produces
-                            // [100,109] and moves the cursor forward by 9.
+                            // [100,109] and moves the cursor past it, to 110.
                             UInt64 length1 = iDatAddressEnd.GetValue(o1) - iDatAddress.GetValue(o1);
                             UInt64 length2 = iDatAddressEnd.GetValue(o2) - _memory[o2];
-                            if (length2 >= length1)
+                            if (_memory[o2] <= iDatAddressEnd.GetValue(o2) && length2 >= length1)
                             {
                                 List<IObjectBase> _source = new List<IObjectBase>();
                                 _source.Add(o1);
                                 _temp_list.Add(GenratorFunctor.Invoke(_memory[o2], _memory[o2] + length1, _source));
-                                _memory[o2] += length1;
+                                _memory[o2] += length1 + 1;
                                 // Each object is placed into the first container with enough space
                                 // left. An object that fits nowhere produces nothing.
                                 break;
