@@ -75,14 +75,17 @@ namespace TorneTec.Hbc.Data
 		readonly List<object> entries = new List<object>();
 		readonly Dictionary<string, object> named = new Dictionary<string, object>();
 
+		readonly string name;
+
 		public Container(string name, string description)
 		{
-			Name = name;
-			Description = description;
+			this.name = name;
 		}
 
-		public string Name { get; private set; }
-		public string Description { get; private set; }
+		public override string ToString()
+		{
+			return name;
+		}
 
 		/// <summary>Puts a default entry in (name null) or replaces the entry of that name.</summary>
 		public void Add(object value, string name = null)
@@ -177,7 +180,7 @@ namespace TorneTec.Hbc.Data
 			foreach (string name in propertySets)
 			{
 				Type type = types.Single(t => t.GetCustomAttributes<PropertySetAttribute>().Any(a => a.Name == name));
-				object set = Invoke(() => Activator.CreateInstance(type, info));
+				object set = type.GetConstructor(new[] { typeof(IInitializationInfo) }).Invoke(BindingFlags.DoNotWrapExceptions, null, new object[] { info }, null);
 				foreach (MethodInfo method in type.GetMethods())
 				{
 					var attribute = method.GetCustomAttribute<DataAccessorProviderAttribute>();
@@ -210,18 +213,6 @@ namespace TorneTec.Hbc.Data
 		static object Call(MethodInfo method, object target, params object[] args)
 		{
 			return method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
-		}
-
-		static object Invoke(Func<object> create)
-		{
-			try
-			{
-				return create();
-			}
-			catch (TargetInvocationException e)
-			{
-				throw e.InnerException;
-			}
 		}
 
 		public IDataAccessor<T> GetDataAccessor<T>(string name)

@@ -8,17 +8,17 @@ namespace torneTec.Common.Foundation.FundamentalTypes
 	public class Pair<T1, T2>
 	{
 		public Pair(T1 first, T2 second) { First = first; Second = second; }
-		public T1 First { get; set; }
-		public T2 Second { get; set; }
+		public T1 First { get; private set; }
+		public T2 Second { get; private set; }
 	}
 
 	public class Quadruple<T1, T2, T3, T4>
 	{
 		public Quadruple(T1 first, T2 second, T3 third, T4 fourth) { First = first; Second = second; Third = third; Fourth = fourth; }
-		public T1 First { get; set; }
-		public T2 Second { get; set; }
-		public T3 Third { get; set; }
-		public T4 Fourth { get; set; }
+		public T1 First { get; private set; }
+		public T2 Second { get; private set; }
+		public T3 Third { get; private set; }
+		public T4 Fourth { get; private set; }
 	}
 
 	/// <summary>A three-state flag; an unset value is Undefined.</summary>
