@@ -197,6 +197,8 @@ public class GeneratorFunctionTests
 		Assert.Equal("0-29", filter(new[] { Make("a", 10, 19) }, new[] { Make("b", 20, 29), Make("c", 0, 9) }, FilterFlags.First | FilterFlags.ExtendConcatenating));
 		Assert.Equal("c a b", sources.Last());
 		Assert.Equal("0-39 60-99", filter(new[] { Make("a", 0, 99) }, new[] { Make("o", 40, 59) }, FilterFlags.First | FilterFlags.ReduceTouching));
+		Assert.Equal("5081-5099", filter(new[] { Make("a", 5050, 5099) }, new[] { Make("o", 5060, 5070), Make("p", 5000, 5080) }, FilterFlags.First | FilterFlags.ReduceTouching));
+		Assert.Equal("", filter(new[] { Make("a", 7000, 7099) }, new[] { Make("o", 7050, 7060), Make("p", 6900, 7200) }, FilterFlags.First | FilterFlags.ReduceTouching));
 		Assert.Equal("100-109 110-114", filter(new[] { Make("a", 0, 9), Make("b", 0, 4) }, new[] { Make("m", 100, 200) }, FilterFlags.First | FilterFlags.Move));
 		Assert.Equal("100-109", filter(new[] { Make("a", 0, 9), Make("b", 0, 0) }, new[] { Make("m", 100, 109) }, FilterFlags.First | FilterFlags.Move));
 	}

@@ -172,6 +172,8 @@ public class RelationTests
 		Assert.Equal("a", Names(topNodes.TopNodes));
 		topNodes.Add(o[2], null, null);
 		Assert.Equal("a b", Names(tree.Children(o[0])));
+		Assert.Same(Result.Error, topNodes.CanAdd(o[1], null, null));
+		Assert.Same(Result.Success, topNodes.CanRemove(o[1], null));
 		topNodes.Remove(o[1], null);
 		Assert.Equal("b", Names(topNodes.TopNodes));
 	}
@@ -209,6 +211,10 @@ public class RelationTests
 		var full = Get("Redirect", tops, children, adds, tops);
 		full.Add(o[3], null, null);
 		Assert.Equal("x", Names(adds.TopNodes));
+		Assert.Same(Result.Error, full.CanAdd(o[3], null, null));
+		Assert.Same(Result.Success, full.CanAdd(o[2], o[1], null));
+		Assert.Same(Result.Success, full.CanRemove(o[0], null));
+		Assert.Same(Result.Error, full.CanRemove(o[2], o[1]));
 		full.Remove(o[0], null);
 		Assert.Empty(tops.TopNodes);
 	}

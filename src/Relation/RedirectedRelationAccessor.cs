@@ -90,6 +90,11 @@ namespace torneTec.EIF.Datamanager.Base.Relation
             return this.iRelAdd.CanAdd(eN);
         }
 
+        public override IResult CanAdd(Forest eN, IObjectBase parent, IObjectBase follower)
+        {
+            return iRelAdd.CanAdd(eN, parent, follower);
+        }
+
         public override IResult Add(Forest eN, IObjectBase parent, IObjectBase follower)
         {
             return iRelAdd.Add(eN, parent, follower);
@@ -119,6 +124,11 @@ namespace torneTec.EIF.Datamanager.Base.Relation
         public override IResult CanRemove(Forest eN)
         {
             return iRelRemove.CanRemove(eN);
+        }
+
+        public override IResult CanRemove(Forest eN, IObjectBase parent)
+        {
+            return iRelRemove.CanRemove(eN, parent);
         }
 
         public override IResult CanRemoveRange(IObjectBase parent, long first, long count)

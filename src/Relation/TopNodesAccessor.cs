@@ -69,6 +69,14 @@ namespace torneTec.EIF.Datamanager.Base.Relation
 		}
 
 		/// <summary>
+		/// Checks Add, with a null parent mapped to the specified node as in Add
+		/// </summary>
+		public override IResult CanAdd(IEnumerable<IObjectBase> eN, IObjectBase parent, IObjectBase follower)
+		{
+			return ( null == parent ) ? Decorated.CanAdd(eN, iObjectBase, follower) : Decorated.CanAdd(eN, parent, follower);
+		}
+
+		/// <summary>
 		/// Remove Objects as children of the specified parent
 		/// </summary>
 		/// <param name="eN">IEnumerable item that should removed</param>
@@ -79,6 +87,14 @@ namespace torneTec.EIF.Datamanager.Base.Relation
 			// A null parent is mapped to the chosen node in the same way as in Add, so removal
 			// from the top level removes its children.
 			return ( null == parent ) ? Decorated.Remove(eN, iObjectBase) : Decorated.Remove(eN, parent);
+		}
+
+		/// <summary>
+		/// Checks Remove, with a null parent mapped to the specified node as in Remove
+		/// </summary>
+		public override IResult CanRemove(IEnumerable<IObjectBase> eN, IObjectBase parent)
+		{
+			return ( null == parent ) ? Decorated.CanRemove(eN, iObjectBase) : Decorated.CanRemove(eN, parent);
 		}
 	}
 }

@@ -758,8 +758,7 @@ namespace torneTec.EIF.Datamanager.Function
 
         /// <summary>
         /// Returns objects from Content whose start or end lies inside [Address1, AddressEnd1],
-        /// with inclusive bounds. An object that starts before the range and ends after it matches
-        /// neither test and is not returned.
+        /// with inclusive bounds, or that starts before the range and ends after it.
         /// </summary>
         private static List<IObjectBase> OverlayingSegments(IDataAccessor<UInt64> iDatAddress, IDataAccessor<UInt64> iDatAddressEnd, UInt64 Address1, UInt64 AddressEnd1, IObjectBase iObject, IEnumerable<IObjectBase> Content)
         {
@@ -777,6 +776,8 @@ namespace torneTec.EIF.Datamanager.Function
                     if (((_0start >= Address1) && (_0start <= AddressEnd1))
                         ||
                         ((_0end >= Address1) && (_0end <= AddressEnd1))
+                        ||
+                        ((_0start <= Address1) && (_0end >= AddressEnd1))
                         )
                     {
                         _list.Add(o);
