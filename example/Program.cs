@@ -14,7 +14,7 @@ public static class Example
 		"torneTec_EIF_Typeable", "torneTec_EIF_Versionable", "torneTec_EIF_Actionable", "torneTec_EIF_Deleteable"
 	};
 
-	/// <summary>The kernel layer: the stored properties, the relation "Tree", entity types "Module" and "Segment".</summary>
+	/// <summary>The kernel layer: the stored properties, the relations "Tree" and the Addressable pair, entity types "Module" and "Segment".</summary>
 	public static Access CreateKernel()
 	{
 		var kernel = new Access("DataKernel", null);
@@ -25,7 +25,8 @@ public static class Example
 		kernel.DataAspect.DeclareProperty<uint>("Flags");
 		kernel.DataAspect.DeclareProperty<Bool3>("IsDeleted");
 		kernel.DataAspect.DeclareProperty<IList<byte>>("Content");
-		kernel.DataAspect.DeclareRelation("Tree");
+		foreach (var name in new[] { "Tree", "torneTec_EIF_Addressable", "torneTec_EIF_AddressableInverse" })
+			kernel.DataAspect.DeclareRelation(name);
 		kernel.DataAspect.DeclareEntityType("Module");
 		kernel.DataAspect.DeclareEntityType("Segment");
 		return kernel;

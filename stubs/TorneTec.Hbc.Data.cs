@@ -398,12 +398,13 @@ namespace TorneTec.Hbc.Data
 		public IResult CanAdd(IEnumerable<IObjectBase> eN, IObjectBase parent, IObjectBase follower)
 		{
 			var list = List(parent);
-			return eN.Any(list.Contains) || eN.Distinct().Count() != eN.Count() ? Result.Error : Result.Success;
+			return eN.Any(list.Contains) || !CanAdd(eN).Succeeded ? Result.Error : Result.Success;
 		}
 
+		/// <summary>Whether the relation can take these objects at all: none null, none twice.</summary>
 		public IResult CanAdd(IEnumerable<IObjectBase> eN)
 		{
-			return CanAdd(eN, null, null);
+			return eN.Contains(null) || eN.Distinct().Count() != eN.Count() ? Result.Error : Result.Success;
 		}
 
 		public IResult Add(IEnumerable<IObjectBase> eN, IObjectBase parent, IObjectBase follower)
@@ -421,9 +422,10 @@ namespace TorneTec.Hbc.Data
 			return eN.All(List(parent).Contains) ? Result.Success : Result.Error;
 		}
 
+		/// <summary>Whether every object stands somewhere in the relation: at top level or under a parent.</summary>
 		public IResult CanRemove(IEnumerable<IObjectBase> eN)
 		{
-			return CanRemove(eN, null);
+			return eN.All(o => topNodes.Contains(o) || children.Values.Any(list => list.Contains(o))) ? Result.Success : Result.Error;
 		}
 
 		public IResult Remove(IEnumerable<IObjectBase> eN, IObjectBase parent)
@@ -766,20 +768,29 @@ namespace TorneTec.Hbc.Data.Helpers.RelationAccessor
 			ChangedWrapper.Raise(sender, args);
 		}
 
-		public virtual IRelationAccessor InverseRelation { get { return decorated.InverseRelation; } }
-		public virtual IEnumerable<IObjectBase> TopNodes { get { return decorated.TopNodes; } }
-		public virtual IEnumerable<IObjectBase> Children(IObjectBase t) { return decorated.Children(t); }
-		public virtual IResult Add(IEnumerable<IObjectBase> eN, IObjectBase parent, IObjectBase follower) { return decorated.Add(eN, parent, follower); }
-		public virtual IResult CanAdd(IEnumerable<IObjectBase> eN, IObjectBase parent, IObjectBase follower) { return decorated.CanAdd(eN, parent, follower); }
-		public virtual IResult CanAdd(IEnumerable<IObjectBase> eN) { return decorated.CanAdd(eN); }
-		public virtual IResult Remove(IEnumerable<IObjectBase> eN, IObjectBase parent) { return decorated.Remove(eN, parent); }
-		public virtual IResult CanRemove(IEnumerable<IObjectBase> eN, IObjectBase parent) { return decorated.CanRemove(eN, parent); }
-		public virtual IResult CanRemove(IEnumerable<IObjectBase> eN) { return decorated.CanRemove(eN); }
-		public virtual IResult RemoveRange(IObjectBase parent, long first, long count) { return decorated.RemoveRange(parent, first, count); }
-		public virtual IResult CanRemoveRange(IObjectBase parent, long first, long count) { return decorated.CanRemoveRange(parent, first, count); }
-		public virtual IResult Set(IObjectBase parent, IEnumerable<IObjectBase> children) { return decorated.Set(parent, children); }
-		public virtual IResult CanSet(IObjectBase parent, IEnumerable<IObjectBase> children) { return decorated.CanSet(parent, children); }
-		public virtual IResult CanClear(IObjectBase parent) { return decorated.CanClear(parent); }
+		// With nothing decorated: no nodes, no inverse, and every check and change refused.
+		public virtual IRelationAccessor InverseRelation { get { return decorated == null ? null : decorated.InverseRelation; } }
+		public virtual IEnumerable<IObjectBase> TopNodes { get { return decorated == null ? new IObjectBase[0] : decorated.TopNodes; } }
+		public virtual IEnumerable<IObjectBase> Children(IObjectBase t) { return decorated == null ? new IObjectBase[0] : decorated.Children(t); }
+		public virtual IResult Add(IEnumerable<IObjectBase> eN, IObjectBase parent, IObjectBase follower) { return decorated == null ? Result.Error : decorated.Add(eN, parent, follower); }
+		public virtual IResult CanAdd(IEnumerable<IObjectBase> eN, IObjectBase parent, IObjectBase follower) { return decorated == null ? Result.Error : decorated.CanAdd(eN, parent, follower); }
+		public virtual IResult CanAdd(IEnumerable<IObjectBase> eN) { return decorated == null ? Result.Error : decorated.CanAdd(eN); }
+		public virtual IResult Remove(IEnumerable<IObjectBase> eN, IObjectBase parent) { return decorated == null ? Result.Error : decorated.Remove(eN, parent); }
+		public virtual IResult CanRemove(IEnumerable<IObjectBase> eN, IObjectBase parent) { return decorated == null ? Result.Error : decorated.CanRemove(eN, parent); }
+		public virtual IResult CanRemove(IEnumerable<IObjectBase> eN) { return decorated == null ? Result.Error : decorated.CanRemove(eN); }
+		public virtual IResult CanRemoveRange(IObjectBase parent, long first, long count) { return decorated == null ? Result.Error : decorated.CanRemoveRange(parent, first, count); }
+		public virtual IResult Set(IObjectBase parent, IEnumerable<IObjectBase> children) { return decorated == null ? Result.Error : decorated.Set(parent, children); }
+		public virtual IResult CanSet(IObjectBase parent, IEnumerable<IObjectBase> children) { return decorated == null ? Result.Error : decorated.CanSet(parent, children); }
+		public virtual IResult CanClear(IObjectBase parent) { return decorated == null ? Result.Error : decorated.CanClear(parent); }
+
+		/// <summary>Asks this accessor's own CanRemoveRange first and refuses when it fails.</summary>
+		public virtual IResult RemoveRange(IObjectBase parent, long first, long count)
+		{
+			IResult check = CanRemoveRange(parent, first, count);
+			if (!check.Succeeded)
+				return check;
+			return decorated == null ? Result.Error : decorated.RemoveRange(parent, first, count);
+		}
 
 		public virtual IResult Add(IObjectBase obj, IObjectBase parent, IObjectBase follower) { return Add(new List<IObjectBase> { obj }, parent, follower); }
 		public virtual IResult CanAdd(IObjectBase obj, IObjectBase parent, IObjectBase follower) { return CanAdd(new List<IObjectBase> { obj }, parent, follower); }

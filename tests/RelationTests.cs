@@ -81,8 +81,8 @@ public class RelationTests
 	[Fact]
 	public void AddressableBaseAndInverseReadTheKernelRelations()
 	{
-		var forward = Relation("torneTec_EIF_Addressable");
-		var inverse = Relation("torneTec_EIF_AddressableInverse");
+		var forward = kernel.DataAspect.GetRelationAccessor("torneTec_EIF_Addressable");
+		var inverse = kernel.DataAspect.GetRelationAccessor("torneTec_EIF_AddressableInverse");
 		var o = Objects("a b c");
 		forward.Add(o[1], o[0], null);
 		inverse.Add(o[2], o[0], null);
@@ -245,6 +245,13 @@ public class RelationTests
 			accessor.Changed += (sender, args) => changes++;
 		second.Add(Make("e"), null, null);
 		Assert.Equal(3, changes);
+
+		dispatch.Remove(o[3], o[0]);
+		Assert.Empty(second.Children(o[0]));
+		firstMatch.Remove(o[1], o[0]);
+		Assert.Empty(first.Children(o[0]));
+		firstMatch.Add(o[0], o[2], null);
+		Assert.Equal("a", Names(first.Children(o[2])));
 	}
 
 	[Fact]
@@ -258,6 +265,12 @@ public class RelationTests
 		Assert.Same(Result.Error, invalid.Add(a, null, null));
 		Assert.Same(Result.Error, invalid.Remove(a, null));
 		Assert.Same(Result.Error, invalid.CanRemoveRange(null, 0, 1));
+		Assert.Same(Result.Error, invalid.CanRemove(a));
+		Assert.Same(Result.Error, invalid.RemoveRange(null, 0, 1));
+		Assert.Same(Result.Error, invalid.Set(a, new[] { a }));
+		Assert.Same(Result.Error, invalid.CanSet(a, new[] { a }));
+		Assert.Same(Result.Error, invalid.CanClear(a));
+		Assert.Null(invalid.InverseRelation);
 	}
 
 	[Fact]
@@ -320,6 +333,8 @@ public class RelationTests
 		Assert.Empty(closed.TopNodes);
 		Assert.Empty(closed.Children(o[0]));
 		Assert.Same(Result.Error, closed.Add(o[2], null, null));
+		Assert.Same(Result.Error, closed.RemoveRange(o[0], 0, 1));
+		Assert.Equal("keep drop", Names(tree.Children(o[0])));
 
 		var ruled = Get("Restricted", tree, false, false, false, true, rule);
 		Assert.Equal("P keep", Names(ruled.TopNodes));
@@ -387,6 +402,8 @@ public class RelationTests
 		Assert.Equal("a", Names(tree.Children(o[2])));
 		Assert.True(inverted.Remove(o[2], o[1]).Succeeded);
 		Assert.Empty(tree.Children(o[2]));
+		Assert.False(inverted.Add(o[2], null, null).Succeeded);
+		Assert.Equal("a", Names(inverted.TopNodes));
 	}
 
 	[Fact]
@@ -447,6 +464,8 @@ public class RelationTests
 
 		Assert.Empty(accessor.TopNodes);
 		Assert.Equal("a", Names(accessor.Children(a)));
+		Assert.Same(Result.Error, accessor.CanAdd(a, null, null));
+		Assert.Same(Result.Error, accessor.Add(a, null, null));
 	}
 
 	[Fact]
