@@ -425,7 +425,7 @@ namespace TorneTec.Hbc.Data
 		/// <summary>Whether every object stands somewhere in the relation: at top level or under a parent.</summary>
 		public IResult CanRemove(IEnumerable<IObjectBase> eN)
 		{
-			return eN.All(o => topNodes.Contains(o) || children.Values.Any(list => list.Contains(o))) ? Result.Success : Result.Error;
+			return eN.All(o => topNodes.Contains(o) || Parents(o).Any()) ? Result.Success : Result.Error;
 		}
 
 		public IResult Remove(IEnumerable<IObjectBase> eN, IObjectBase parent)
