@@ -152,6 +152,17 @@ public class GeneratorFunctionTests
 		Assert.Equal(9UL, offset);
 		Assert.False(Segments.GetOffset(o[1], address, addressEnd, 20, out offset));
 		Assert.Equal(0UL, offset);
+
+		var segment = Make("d", 100, 109);
+		var content = Enumerable.Range(0xA0, 10).Select(v => (byte)v).ToArray();
+		ulong remaining;
+		Assert.Equal(new byte[] { 0xA4, 0xA5, 0xA6, 0xA7, 0xA8, 0xA9 }, Segments.GetContent(segment, address, addressEnd, 104, content));
+		Assert.Equal(new byte[] { 0xA4, 0xA5, 0xA6 }, Segments.GetContent(segment, address, addressEnd, 104, 3, content, out remaining));
+		Assert.Equal(3UL, remaining);
+		Assert.Equal(new byte[] { 0xA7, 0xA8, 0xA9 }, Segments.GetContent(segment, address, addressEnd, 107, 10, content, out remaining));
+		Assert.Equal(0UL, remaining);
+		Assert.Empty(Segments.GetContent(segment, address, addressEnd, 110, content));
+		Assert.Empty(Segments.GetContent(segment, address, addressEnd, 110, 3, content, out remaining));
 	}
 
 	[Fact]
