@@ -76,6 +76,10 @@ public class RelationTests
 		Assert.Equal("20", Names(cached.Children(p)));
 		cached.Add(Make("added", 0x20, 1), p, null);
 		Assert.Equal("20 new added", Names(cached.Children(p)));
+		var q = Addresses(tree, 0x20);
+		var fixedAddress = Get("Addressable", 0x20UL, new Func<bool>(() => false), flags);
+		Assert.Equal("20 new added", Names(fixedAddress.Children(p)));
+		Assert.Equal("20", Names(fixedAddress.Children(q)));
 	}
 
 	[Fact]
@@ -109,6 +113,12 @@ public class RelationTests
 		Assert.Equal("100 108", Names(cached.Children(p)));
 		tree.Add(Make("new", 0x10F, 1), p, null);
 		Assert.Equal("100 108", Names(cached.Children(p)));
+		Assert.Equal("108", Names(cached.Children(Addresses(tree, 0x108))));
+		var wide = Make("wide", 0x100, 0x20);
+		cached.Add(wide, p, null);
+		Assert.Equal("100 108 new wide", Names(cached.Children(p)));
+		cached.Remove(wide, p);
+		Assert.Equal("100 108 new", Names(cached.Children(p)));
 	}
 
 	[Fact]
@@ -139,6 +149,11 @@ public class RelationTests
 		Assert.Equal("y", Names(cached.Children(o[0])));
 		tree.Add(Make("x"), o[0], null);
 		Assert.Equal("x x x", Names(cached.Children(o[0])));
+		var q = Make("Q");
+		tree.Add(Make("x"), q, null);
+		var fixedName = Get("Nameable", "x", new Func<bool>(() => false), flags);
+		Assert.Equal("x x x", Names(fixedName.Children(o[0])));
+		Assert.Equal("x", Names(fixedName.Children(q)));
 	}
 
 	[Fact]
@@ -159,6 +174,13 @@ public class RelationTests
 		flagsOf.SetValue(e, 0x2);
 		tree.Add(e, o[0], null);
 		Assert.Equal("a c d", Names(cached.Children(o[0])));
+		var q = Make("Q");
+		tree.Add(o[4], q, null);
+		Assert.Equal("d", Names(cached.Children(q)));
+		var f = Make("f");
+		flagsOf.SetValue(f, 0x3);
+		cached.Add(f, o[0], null);
+		Assert.Equal("a c d e f", Names(cached.Children(o[0])));
 	}
 
 	[Fact]
@@ -494,6 +516,7 @@ public class RelationTests
 		var search = Get("SearchRecursive", tree, new Func<IObjectBase, bool>(n => name.GetValue(n).StartsWith("x")),
 			new Func<bool>(() => true), new Func<bool>(() => backward));
 
+		Assert.Equal("A xA2", Names(Get("SearchRecursive", tree, new Func<IObjectBase, bool>(n => name.GetValue(n).StartsWith("x"))).TopNodes));
 		Assert.Equal("A xA2", Names(search.Children(null)));
 		Assert.Equal("B xB1", Names(search.TopNodes));
 		backward = true;

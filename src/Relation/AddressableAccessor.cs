@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 
@@ -32,7 +33,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
     #region Caching
 
     private Dictionary<ulong, IEnumerable<IObjectBase>> cacheTopNodes = new Dictionary<ulong, IEnumerable<IObjectBase>>();
-    private Dictionary<ulong, IEnumerable<IObjectBase>> cacheChilds = new Dictionary<ulong, IEnumerable<IObjectBase>>();
+    private Dictionary<Tuple<ulong, IObjectBase>, IEnumerable<IObjectBase>> cacheChilds = new Dictionary<Tuple<ulong, IObjectBase>, IEnumerable<IObjectBase>>();
 
     #endregion
 
@@ -136,12 +137,13 @@ namespace torneTec.EIF.Datamanager.Base.Relation
       {
         Flush();
       }
-      if (!cacheChilds.ContainsKey(Address))
+      var key = Tuple.Create(Address, t);
+      if (!cacheChilds.ContainsKey(key))
       {
-        cacheChilds.Add(Address, Function.Addressable.GetObjects(Decorated.Children(t), iDatAddress, Address));
+        cacheChilds.Add(key, Function.Addressable.GetObjects(Decorated.Children(t), iDatAddress, Address));
       }
 
-      return cacheChilds[Address];
+      return cacheChilds[key];
     }
 
     /// <summary>
@@ -194,15 +196,15 @@ namespace torneTec.EIF.Datamanager.Base.Relation
 
     private void Flush()
     {
-      cacheChilds = new Dictionary<ulong, IEnumerable<IObjectBase>>();
+      cacheChilds = new Dictionary<Tuple<ulong, IObjectBase>, IEnumerable<IObjectBase>>();
       cacheTopNodes = new Dictionary<ulong, IEnumerable<IObjectBase>>();
     }
 
     private void Flush(ulong address)
     {
-      if (cacheChilds.ContainsKey(address))
+      foreach (var key in cacheChilds.Keys.Where(k => k.Item1 == address).ToList())
       {
-        cacheChilds.Remove(address);
+        cacheChilds.Remove(key);
       }
       if (cacheTopNodes.ContainsKey(address))
       {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using System.Linq;
 
 using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Helpers.RelationAccessor;
@@ -28,11 +29,11 @@ namespace torneTec.EIF.Datamanager.Base.Relation
         Func<bool> FlushGetter;
 
         /// <summary>
-        /// Both caches are keyed first by flags, then by flagsInv; Flush(address) drops a whole
-        /// flags entry, so every flagsInv result under it goes at once.
+        /// Both caches are keyed first by flags, then by flagsInv (children also by parent);
+        /// Flush(address) drops a whole flags entry, so every flagsInv result under it goes at once.
         /// </summary>
         Dictionary<T, Dictionary<T, Forest>> cacheTopNodes = new Dictionary<T, Dictionary<T, Forest>>();
-        Dictionary<T, Dictionary<T, Forest>> cacheChilds = new Dictionary<T, Dictionary<T, Forest>>();
+        Dictionary<T, Dictionary<Tuple<T, IObjectBase>, Forest>> cacheChilds = new Dictionary<T, Dictionary<Tuple<T, IObjectBase>, Forest>>();
 
         IDataAccessor<T> iDatFlags;
 
@@ -124,15 +125,12 @@ namespace torneTec.EIF.Datamanager.Base.Relation
             }
         }
 
-        /// <summary>
-        /// The child cache is keyed only by flags, not by t, so while flush stays false a cached
-        /// result from one parent is returned for every other parent with the same flags.
-        /// </summary>
         public override Forest Children(IObjectBase t)
         {
             //calculate flags
             T flags = FlagsGetter();
             T flagsInv = FlagsInvGetter();
+            var key = Tuple.Create(flagsInv, t);
 
             bool flap = FlushGetter();
 
@@ -140,27 +138,27 @@ namespace torneTec.EIF.Datamanager.Base.Relation
                 Flush();
                 // Flush has just replaced cacheChilds with an empty dictionary, so Add cannot hit
                 // a duplicate key here.
-                cacheChilds.Add(flags, new Dictionary<T, Forest>());
-                cacheChilds[flags].Add(flagsInv, Flagable.GetObjects(Decorated.Children(t), iDatFlags, flags, flagsInv));
+                cacheChilds.Add(flags, new Dictionary<Tuple<T, IObjectBase>, Forest>());
+                cacheChilds[flags].Add(key, Flagable.GetObjects(Decorated.Children(t), iDatFlags, flags, flagsInv));
             } else {
                 //no cache for master
                 if (!cacheChilds.ContainsKey(flags)) {
-                    cacheChilds.Add(flags, new Dictionary<T, Forest>());
+                    cacheChilds.Add(flags, new Dictionary<Tuple<T, IObjectBase>, Forest>());
                 }
 
                 //no cach with this flag
-                if (!cacheChilds[flags].ContainsKey(flagsInv)) {
+                if (!cacheChilds[flags].ContainsKey(key)) {
                     //filter by flags and cache result
-                    cacheChilds[flags].Add(flagsInv, Flagable.GetObjects(Decorated.Children(t), iDatFlags, flags, flagsInv));
+                    cacheChilds[flags].Add(key, Flagable.GetObjects(Decorated.Children(t), iDatFlags, flags, flagsInv));
                 }
             }
             //return cache
-            return cacheChilds[flags][flagsInv];
+            return cacheChilds[flags][key];
         }
 
         /// <summary>
-        /// Only the cache entry keyed by this object's own flag value is dropped; entries under
-        /// other flags keys stay as they were.
+        /// Only the cache entries whose flags the object's own flag value has are dropped; entries
+        /// under other flags keys stay as they were.
         /// </summary>
         public IResult Add(IObjectBase obj, IObjectBase parent, IObjectBase follower)
         {
@@ -221,16 +219,17 @@ namespace torneTec.EIF.Datamanager.Base.Relation
         /// </summary>
         void Flush()
         {
-            cacheChilds = new Dictionary<T, Dictionary<T, Forest>>();
+            cacheChilds = new Dictionary<T, Dictionary<Tuple<T, IObjectBase>, Forest>>();
             cacheTopNodes = new Dictionary<T, Dictionary<T, Forest>>();
         }
 
         void Flush(T address)
         {
-            if (cacheChilds.ContainsKey(address))
-                cacheChilds.Remove(address);
-            if (cacheTopNodes.ContainsKey(address))
-                cacheTopNodes.Remove(address);
+            var raw = address.ToUInt64(null);
+            foreach (var flags in cacheChilds.Keys.Where(f => (f.ToUInt64(null) & raw) == f.ToUInt64(null)).ToList())
+                cacheChilds.Remove(flags);
+            foreach (var flags in cacheTopNodes.Keys.Where(f => (f.ToUInt64(null) & raw) == f.ToUInt64(null)).ToList())
+                cacheTopNodes.Remove(flags);
         }
         #endregion
     }

@@ -18,7 +18,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
 /// </summary>
 public class NameableAccessor : DecoratorRelationAccessor {
 	/// <summary>
-	/// Caches results per name filter; the cache is not keyed by parent object.
+	/// Caches results per name filter; child results also per parent object.
 	/// </summary>
 	Access access;
 	Access kernel;
@@ -26,7 +26,7 @@ public class NameableAccessor : DecoratorRelationAccessor {
 	System.Func<bool> FlushGetter;
 	IDataAccessor<string> iDatName;
 	private Dictionary<string, IEnumerable<IObjectBase>> cacheTopNodes = new Dictionary<string, IEnumerable<IObjectBase>> ();
-	private Dictionary<string, IEnumerable<IObjectBase>> cacheChilds = new Dictionary<string, IEnumerable<IObjectBase>> ();
+	private Dictionary<System.Tuple<string, IObjectBase>, IEnumerable<IObjectBase>> cacheChilds = new Dictionary<System.Tuple<string, IObjectBase>, IEnumerable<IObjectBase>> ();
 
 	#region Constructors
 	/// <summary>
@@ -109,14 +109,14 @@ public class NameableAccessor : DecoratorRelationAccessor {
 		if (FlushGetter()) {
 			Flush ();
 		}
-		// The child cache is keyed by filter name only, so a cached entry is returned for any
-		// parent t once it exists.
-		if (!cacheChilds.ContainsKey (name)) {
+		// The child cache is keyed by filter name and parent t.
+		var key = System.Tuple.Create (name, t);
+		if (!cacheChilds.ContainsKey (key)) {
 			IEnumerable<IObjectBase> originalList = Decorated.Children(t);
 			var newList = Function.Nameable.GetObjects (originalList, iDatName, name);
-			cacheChilds.Add (name, newList);
+			cacheChilds.Add (key, newList);
 		}
-		return cacheChilds [name];
+		return cacheChilds [key];
 	}
 	#endregion
 	#region Adding/Removing
@@ -202,7 +202,7 @@ public class NameableAccessor : DecoratorRelationAccessor {
 	private void Flush () {
 		// New dictionaries replace the old ones, so enumerables already handed out stay
 		// unaffected.
-		cacheChilds = new Dictionary<string, IEnumerable<IObjectBase>>();
+		cacheChilds = new Dictionary<System.Tuple<string, IObjectBase>, IEnumerable<IObjectBase>>();
 		cacheTopNodes = new Dictionary<string, IEnumerable<IObjectBase>> ();
 	}
 
@@ -214,8 +214,8 @@ public class NameableAccessor : DecoratorRelationAccessor {
 	private void Flush (string name) {
 		// Removes only entries keyed by this exact name; entries cached under other filter names
 		// remain.
-		if (cacheChilds.ContainsKey(name)) {
-			cacheChilds.Remove(name);
+		foreach (var key in cacheChilds.Keys.Where(k => k.Item1 == name).ToList()) {
+			cacheChilds.Remove(key);
 		}
 		if (cacheTopNodes.ContainsKey(name)) {
 			cacheTopNodes.Remove(name);

@@ -113,8 +113,10 @@ public class SearchRecursiveAccessor : DecoratorRelationAccessor
     {
         get
         {
-            // Reuses the search state left by the last Children call; TopNodes alone never starts
-            // a new search, so Children must have run first.
+            // Reuses the search state left by the last Children call; with none yet, a new search
+            // starts from the wrapped accessor's top nodes.
+            if (RecursionSearchObject == null)
+                return FindFirst(base.TopNodes);
             bool Reverse = ProvideBackwardFunctor();
             return FindNext(Reverse);
         }

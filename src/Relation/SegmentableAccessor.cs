@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 
@@ -35,11 +36,10 @@ namespace torneTec.EIF.Datamanager.Base.Relation
     private IRelationAccessor iRelSlave;
 
     /// <summary>
-    /// Both caches are keyed by address only, not by parent node. Children for two different
-    /// parents at the same address share one cached entry until a flush.
+    /// Both caches are keyed by address, the child cache also by parent node.
     /// </summary>
     private Dictionary<ulong, IEnumerable<IObjectBase>> cacheTopNodes = new Dictionary<ulong, IEnumerable<IObjectBase>>();
-    private Dictionary<ulong, IEnumerable<IObjectBase>> cacheChilds = new Dictionary<ulong, IEnumerable<IObjectBase>>();
+    private Dictionary<Tuple<ulong, IObjectBase>, IEnumerable<IObjectBase>> cacheChilds = new Dictionary<Tuple<ulong, IObjectBase>, IEnumerable<IObjectBase>>();
     private Func<ulong, ulong, List<IObjectBase>, IObjectBase> GeneratorFunctor;
 
     private FilterFlags Filter;
@@ -209,13 +209,12 @@ namespace torneTec.EIF.Datamanager.Base.Relation
         {
           Flush();
         }
-        // A cached child list for this address is returned whatever t is. It is only correct if a
-        // single parent is queried per address between flushes.
-        if (!cacheChilds.ContainsKey(Address))
+        var key = Tuple.Create(Address, t);
+        if (!cacheChilds.ContainsKey(key))
         {
-          cacheChilds.Add(Address, Function.Segmentable.GetObjects(((IForest<IObjectBase>)Decorated).Children(t), iDatAddress, iDatAddressEnd, Address));
+          cacheChilds.Add(key, Function.Segmentable.GetObjects(((IForest<IObjectBase>)Decorated).Children(t), iDatAddress, iDatAddressEnd, Address));
         }
-        enumerable = cacheChilds[Address];
+        enumerable = cacheChilds[key];
       }
       else
       {
@@ -230,12 +229,12 @@ namespace torneTec.EIF.Datamanager.Base.Relation
 
     /// <summary>
     /// This hides rather than overrides the base Add. It only drops the cache entries for the
-    /// object's own address before delegating.
+    /// addresses the object covers before delegating.
     /// </summary>
     public IResult Add(IObjectBase obj, IObjectBase parent, IObjectBase follower)
     {
       var instance = iDatAddress.GetValue(obj);
-      Flush(instance);
+      Flush(instance, iDatAddressEnd.GetValue(obj));
       return Decorated.Add(obj, parent, follower);
     }
 
@@ -258,7 +257,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
     public IResult Remove(IObjectBase obj, IObjectBase parent)
     {
       var instance = iDatAddress.GetValue(obj);
-      Flush(instance);
+      Flush(instance, iDatAddressEnd.GetValue(obj));
       return Decorated.Remove(obj, parent);
     }
 
@@ -283,19 +282,19 @@ namespace torneTec.EIF.Datamanager.Base.Relation
     /// </summary>
     private void Flush()
     {
-      cacheChilds = new Dictionary<ulong, IEnumerable<IObjectBase>>();
+      cacheChilds = new Dictionary<Tuple<ulong, IObjectBase>, IEnumerable<IObjectBase>>();
       cacheTopNodes = new Dictionary<ulong, IEnumerable<IObjectBase>>();
     }
 
-    private void Flush(ulong address)
+    private void Flush(ulong address, ulong addressEnd)
     {
-      if (cacheChilds.ContainsKey(address))
+      foreach (var key in cacheChilds.Keys.Where(k => address <= k.Item1 && k.Item1 <= addressEnd).ToList())
       {
-        cacheChilds.Remove(address);
+        cacheChilds.Remove(key);
       }
-      if (cacheTopNodes.ContainsKey(address))
+      foreach (var key in cacheTopNodes.Keys.Where(k => address <= k && k <= addressEnd).ToList())
       {
-        cacheTopNodes.Remove(address);
+        cacheTopNodes.Remove(key);
       }
     }
 
