@@ -205,6 +205,8 @@ public class GeneratorFunctionTests
 		Assert.Equal("10-40", filter(window, overlapping, FilterFlags.First | FilterFlags.ExtendTouching));
 		Assert.Equal("w x y", sources.Last());
 		Assert.Equal("10-40", filter(overlapping, window, FilterFlags.Second | FilterFlags.ExtendTouching));
+		Assert.Equal("5-20", filter(window, new[] { Make("s", 5, 15) }, FilterFlags.First | FilterFlags.ExtendTouching));
+		Assert.Equal("5-20", filter(new[] { Make("s", 5, 15) }, window, FilterFlags.Second | FilterFlags.ExtendTouching));
 		Assert.Equal("0-29", filter(new[] { Make("a", 10, 19) }, new[] { Make("b", 20, 29), Make("c", 0, 9) }, FilterFlags.First | FilterFlags.ExtendConcatenating));
 		Assert.Equal("c a b", sources.Last());
 		Assert.Equal("0-39 60-99", filter(new[] { Make("a", 0, 99) }, new[] { Make("o", 40, 59) }, FilterFlags.First | FilterFlags.ReduceTouching));
