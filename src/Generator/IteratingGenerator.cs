@@ -68,9 +68,9 @@ namespace torneTec.EIF.Datamanager.Base.Generator
             // inner generator yields for each item.
             List<IObjectBase> eN = new List<IObjectBase>(n);
 
-            // The cast throws when args is empty or args[0] is not IEnumerable, even though the
-            // value is not used afterwards.
-            IEnumerable ieN = (IEnumerable)args[0];
+            // The value is not used afterwards, so empty args or an args[0] that is not IEnumerable
+            // leave it null rather than throw.
+            IEnumerable ieN = args.Count > 0 ? args[0] as IEnumerable : null;
             int n1 = 0;
             foreach (object t in iEnumerableProvider(n, args))
             {
