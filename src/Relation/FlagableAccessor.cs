@@ -226,9 +226,10 @@ namespace torneTec.EIF.Datamanager.Base.Relation
         void Flush(T address)
         {
             var raw = address.ToUInt64(null);
-            foreach (var flags in cacheChilds.Keys.Where(f => (f.ToUInt64(null) & raw) == f.ToUInt64(null)).ToList())
+            Func<T, bool> reached = f => { var rawFlags = f.ToUInt64(null); return (rawFlags & raw) == rawFlags; };
+            foreach (var flags in cacheChilds.Keys.Where(reached).ToList())
                 cacheChilds.Remove(flags);
-            foreach (var flags in cacheTopNodes.Keys.Where(f => (f.ToUInt64(null) & raw) == f.ToUInt64(null)).ToList())
+            foreach (var flags in cacheTopNodes.Keys.Where(reached).ToList())
                 cacheTopNodes.Remove(flags);
         }
         #endregion
