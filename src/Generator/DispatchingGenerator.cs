@@ -42,8 +42,7 @@ namespace torneTec.EIF.Datamanager.Base.Generator
 
         public DispatchingGenerator(Access Access, IList args)
         {
-            int ico1 = ArgumentParser.CheckArgumentSchema(args, ArgumentSchema);
-            switch (ico1)
+            switch (ArgumentParser.CheckArgumentSchema(args, ArgumentSchema))
             {
                 case 0:
                     InitMembers(Access, (Func<int, IList, Quadruple<string, IList, int, IList>>)args[0]);

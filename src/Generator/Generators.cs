@@ -40,7 +40,7 @@ public class Generators
     /// Iterating generator construction method.
     ///</summary>
     [GeneratorProvider("torneTec_EIF_Iterating")]
-    public static IGenerator<IObjectBase> FunctionVoidVoid(IInitializationInfo initInfo, IList args)
+    public static IGenerator<IObjectBase> Iterating(IInitializationInfo initInfo, IList args)
     {
         return new IteratingGenerator( args);
     }

@@ -39,8 +39,7 @@ namespace torneTec.EIF.Datamanager.Base.Generator
 
         public IteratingGenerator(IList args)
         {
-            int ico1 = ArgumentParser.CheckArgumentSchema(args, ArgumentSchema);
-            switch (ico1)
+            switch (ArgumentParser.CheckArgumentSchema(args, ArgumentSchema))
             {
                 case 0:
                     InitMembers((Func<int, IList, IEnumerable>)args[0], // iEnumerableProvider
@@ -68,9 +67,6 @@ namespace torneTec.EIF.Datamanager.Base.Generator
             // inner generator yields for each item.
             List<IObjectBase> eN = new List<IObjectBase>(n);
 
-            // The value is not used afterwards, so empty args or an args[0] that is not IEnumerable
-            // leave it null rather than throw.
-            IEnumerable ieN = args.Count > 0 ? args[0] as IEnumerable : null;
             int n1 = 0;
             foreach (object t in iEnumerableProvider(n, args))
             {
