@@ -152,8 +152,8 @@ namespace torneTec.EIF.Datamanager.Base.Relation
     /// </summary>
     public IResult Add(IObjectBase obj, IObjectBase parent, IObjectBase follower)
     {
-      var instance = iDatAddress.GetValue(obj);
-      Flush(instance);
+      var address = iDatAddress.GetValue(obj);
+      Flush(address);
       return Decorated.Add(obj, parent, follower);
     }
 
@@ -174,8 +174,8 @@ namespace torneTec.EIF.Datamanager.Base.Relation
 
     public IResult Remove(IObjectBase obj, IObjectBase parent)
     {
-      var instance = iDatAddress.GetValue(obj);
-      Flush(instance);
+      var address = iDatAddress.GetValue(obj);
+      Flush(address);
       return Decorated.Remove(obj, parent);
     }
 

@@ -49,17 +49,17 @@ namespace torneTec.EIF.Datamanager.Base.Relation
       // Change events from the second tree are re-raised as this accessor's own. The subscription
       // is attached and detached through ChangedWrapper, so it follows this accessor's own
       // listener lifecycle.
-      var connectFunctor = new VoidFunctor<IForest<IObjectBase>, ForestChangedEventArgs<IObjectBase>>((obj, evArgs) => 
+      var eH = new VoidFunctor<IForest<IObjectBase>, ForestChangedEventArgs<IObjectBase>>((obj, evArgs) => 
       { 
         this.RaiseEvent(obj, evArgs); 
       });
       ChangedWrapper.ConnectFunctor = new VoidFunctor<object>((n) => 
       { 
-        iRel2.Changed += connectFunctor; 
+        iRel2.Changed += eH; 
       });
       ChangedWrapper.UnConnectFunctor = new VoidFunctor<object>((n) => 
       { 
-        iRel2.Changed -= connectFunctor; 
+        iRel2.Changed -= eH; 
       });
     }
 

@@ -30,7 +30,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
 
         /// <summary>
         /// Both caches are keyed first by flags, then by flagsInv (children also by parent);
-        /// Flush(address) drops a whole flags entry, so every flagsInv result under it goes at once.
+        /// Flush(value) drops a whole flags entry, so every flagsInv result under it goes at once.
         /// </summary>
         Dictionary<T, Dictionary<T, Forest>> cacheTopNodes = new Dictionary<T, Dictionary<T, Forest>>();
         Dictionary<T, Dictionary<Tuple<T, IObjectBase>, Forest>> cacheChilds = new Dictionary<T, Dictionary<Tuple<T, IObjectBase>, Forest>>();
@@ -132,9 +132,9 @@ namespace torneTec.EIF.Datamanager.Base.Relation
             T flagsInv = FlagsInvGetter();
             var key = Tuple.Create(flagsInv, t);
 
-            bool flap = FlushGetter();
+            bool flush = FlushGetter();
 
-            if (flap) {
+            if (flush) {
                 Flush();
                 // Flush has just replaced cacheChilds with an empty dictionary, so Add cannot hit
                 // a duplicate key here.
@@ -163,9 +163,9 @@ namespace torneTec.EIF.Datamanager.Base.Relation
         public IResult Add(IObjectBase obj, IObjectBase parent, IObjectBase follower)
         {
             //flush cache (for onlly this kind)
-            T address = iDatFlags.GetValue(obj);
+            T value = iDatFlags.GetValue(obj);
             //flush
-            this.Flush(address);
+            this.Flush(value);
 
             //add
             return Decorated.Add(obj, parent, follower);
@@ -190,9 +190,9 @@ namespace torneTec.EIF.Datamanager.Base.Relation
         public IResult Remove(IObjectBase obj, IObjectBase parent)
         {
             //flush cache (for onlly this kind)
-            T address = iDatFlags.GetValue(obj);
+            T value = iDatFlags.GetValue(obj);
             //flush
-            this.Flush(address);
+            this.Flush(value);
 
             //remove
             return Decorated.Remove(obj, parent);
@@ -223,9 +223,9 @@ namespace torneTec.EIF.Datamanager.Base.Relation
             cacheTopNodes = new Dictionary<T, Dictionary<T, Forest>>();
         }
 
-        void Flush(T address)
+        void Flush(T value)
         {
-            var raw = address.ToUInt64(null);
+            var raw = value.ToUInt64(null);
             Func<T, bool> reached = f => { var rawFlags = f.ToUInt64(null); return (rawFlags & raw) == rawFlags; };
             foreach (var flags in cacheChilds.Keys.Where(reached).ToList())
                 cacheChilds.Remove(flags);

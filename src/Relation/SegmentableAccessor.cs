@@ -233,8 +233,8 @@ namespace torneTec.EIF.Datamanager.Base.Relation
     /// </summary>
     public IResult Add(IObjectBase obj, IObjectBase parent, IObjectBase follower)
     {
-      var instance = iDatAddress.GetValue(obj);
-      Flush(instance, iDatAddressEnd.GetValue(obj));
+      var address = iDatAddress.GetValue(obj);
+      Flush(address, iDatAddressEnd.GetValue(obj));
       return Decorated.Add(obj, parent, follower);
     }
 
@@ -256,8 +256,8 @@ namespace torneTec.EIF.Datamanager.Base.Relation
 
     public IResult Remove(IObjectBase obj, IObjectBase parent)
     {
-      var instance = iDatAddress.GetValue(obj);
-      Flush(instance, iDatAddressEnd.GetValue(obj));
+      var address = iDatAddress.GetValue(obj);
+      Flush(address, iDatAddressEnd.GetValue(obj));
       return Decorated.Remove(obj, parent);
     }
 
