@@ -61,23 +61,10 @@ namespace torneTec.EIF.Datamanager.Base.Relation
       switch (ArgumentParser.CheckArgumentSchema(args, ArgumentSchema))
       {
         case 0:
-          Container Handle = (Container)args[0];
-          Func<ulong> AddressGetter = null;
-          // AddressGetter is null at this point, so args[1] is always wrapped in a getter.
-          if (AddressGetter == null)
-          {
-            AddressGetter = () => { return (ulong)(args[1]);};
-          }
-          InitMembers(Handle, AddressGetter, null, (Container)args[2]);
+          InitMembers((Container)args[0], () => (ulong)args[1], null, (Container)args[2]);
           break;
         case 1:
-          Container Container = (Container)args[0];
-          Func<ulong> AddressGetter1 = null;
-          if (AddressGetter1 == null)
-          {
-            AddressGetter1 = () => { return (ulong)(args[1]);};
-          }
-          InitMembers(Container, AddressGetter1, (Func<bool>)args[2], (Container)args[3]);
+          InitMembers((Container)args[0], () => (ulong)args[1], (Func<bool>)args[2], (Container)args[3]);
           break;
         case 2:
           InitMembers((Container)args[0], (Func<ulong>)args[1], null, (Container)args[2]);

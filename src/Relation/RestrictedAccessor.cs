@@ -115,7 +115,6 @@ namespace torneTec.EIF.Datamanager.Base.Relation
                 case 3: //shortcut control for Add function
                     FuncCanAdd = (Func<IRelationAccessor, IEnumerable<IObjectBase>, IObjectBase, IObjectBase, IResult>)args[2];
 
-                    var tmp = this;
                     Func<IRelationAccessor, IObjectBase, IEnumerable<IObjectBase>, IEnumerable<IObjectBase>> Filter =
                         delegate(IRelationAccessor iRel, IObjectBase parent, IEnumerable<IObjectBase> eN)
                         {
@@ -139,9 +138,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
                             // remove rule.
                             return FuncCanAdd(iRel, eN, parent, null);
                         };
-                    // This is written through tmp, which refers to this same instance, so it has
-                    // the same effect as assigning FuncCanRemove directly.
-                    tmp.FuncCanRemove = FuncCanRemoveShortcut;
+                    FuncCanRemove = FuncCanRemoveShortcut;
                     
                     Decorated = (IRelationAccessor)args[1];
                     // Top nodes are filtered as if their parent were null. The add check therefore

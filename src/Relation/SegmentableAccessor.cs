@@ -51,24 +51,10 @@ namespace torneTec.EIF.Datamanager.Base.Relation
       switch (ArgumentParser.CheckArgumentSchema(args, ArgumentSchema))
       {
         case 0:
-          Container Handle = (Container)args[0];
-          Func<ulong> AddressGetter = null;
-          // AddressGetter was just set to null, so this branch always runs and always wraps
-          // args[1].
-          if (AddressGetter == null)
-          {
-            AddressGetter = () => { return (ulong)(args[1]);};
-          }
-          InitMembers(Handle, null, null, null, null, AddressGetter, null, null, FilterFlags.None, (Container)args[2]);
+          InitMembers((Container)args[0], null, null, null, null, () => (ulong)args[1], null, null, FilterFlags.None, (Container)args[2]);
           break;
         case 1:
-          Container Container = (Container)args[0];
-          Func<ulong> AddressGetter1 = null;
-          if (AddressGetter1 == null)
-          {
-            AddressGetter1 = () => { return (ulong)(args[1]);};
-          }
-          InitMembers(Container, null, null, null, null, AddressGetter1, (Func<bool>)args[2], null, FilterFlags.None, (Container)args[3]);
+          InitMembers((Container)args[0], null, null, null, null, () => (ulong)args[1], (Func<bool>)args[2], null, FilterFlags.None, (Container)args[3]);
           break;
         case 2:
           InitMembers((Container)args[0], null, null, null, null, (Func<ulong>)args[1], null, null, FilterFlags.None, (Container)args[2]);
@@ -90,22 +76,10 @@ namespace torneTec.EIF.Datamanager.Base.Relation
       switch (ArgumentParser.CheckArgumentSchema(args, ArgumentSchema))
       {
         case 0:
-          Container Handle = (Container)args[0];
-          Func<ulong> AddressGetter = null;
-          if (AddressGetter == null)
-          {
-            AddressGetter = () => { return (ulong)(args[1]);};
-          }
-          InitMembers(Handle, null, null, null, null, AddressGetter, null, null, FilterFlags.None, (Container)args[2]);
+          InitMembers((Container)args[0], null, null, null, null, () => (ulong)args[1], null, null, FilterFlags.None, (Container)args[2]);
           break;
         case 1:
-          Container Container = (Container)args[0];
-          Func<ulong> AddressGetter1 = null;
-          if (AddressGetter1 == null)
-          {
-            AddressGetter1 = () => { return (ulong)(args[1]);};
-          }
-          InitMembers(Container, null, null, null, null, AddressGetter1, (Func<bool>)args[2], null, FilterFlags.None, (Container)args[3]);
+          InitMembers((Container)args[0], null, null, null, null, () => (ulong)args[1], (Func<bool>)args[2], null, FilterFlags.None, (Container)args[3]);
           break;
         case 2:
           InitMembers((Container)args[0], null, null, null, null, (Func<ulong>)args[1], null, null, FilterFlags.None, (Container)args[2]);
