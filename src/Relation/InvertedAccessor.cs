@@ -38,15 +38,14 @@ namespace torneTec.EIF.Datamanager.Base.Relation
     }
 
     /// <summary>
-    /// Top nodes of the inverse relation, read through IForest; a missing inverse yields no nodes
-    /// rather than an error.
+    /// Top nodes of the inverse relation; a missing inverse yields no nodes rather than an error.
     /// </summary>
     public override IEnumerable<IObjectBase> TopNodes
     {
       get { 
             if (this.Decorated.InverseRelation  == null) 
               return iListDummy;
-            return ((IForest<IObjectBase>) this.Decorated.InverseRelation).TopNodes; 
+            return this.Decorated.InverseRelation.TopNodes; 
           }
     }
 
@@ -54,7 +53,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
     {
       if (this.Decorated.InverseRelation == null) 
         return iListDummy;
-      return ((IForest<IObjectBase>) this.Decorated.InverseRelation).Children (t); 
+      return this.Decorated.InverseRelation.Children (t); 
     }
 
     /// <summary>

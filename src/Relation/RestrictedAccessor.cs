@@ -228,7 +228,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
                         var EntityTypeDispatch = (Dictionary<string, string[]>)args[2];
 
                         // Entity type info
-                        var iDatEntityType = ((IAccessorAccess)dataClient.DataAspect).GetDataAccessor<string>("EntityTypeName");
+                        var iDatEntityType = dataClient.DataAspect.GetDataAccessor<string>("EntityTypeName");
 
                         // Result restricted by allowed entity types dependent on parents
                         Func<IRelationAccessor, IObjectBase, IEnumerable<IObjectBase>, IEnumerable<IObjectBase>>
@@ -345,7 +345,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
                         var EntityTypeDispatch = (string[])args[2];
 
                         // Entity type info
-                        var iDatEntityType = ((IAccessorAccess)dataClient.DataAspect).GetDataAccessor<string>("EntityTypeName");
+                        var iDatEntityType = dataClient.DataAspect.GetDataAccessor<string>("EntityTypeName");
 
                         // Result restricted by allowed entity types
                         Func<IRelationAccessor, IObjectBase, IEnumerable<IObjectBase>, IEnumerable<IObjectBase>>

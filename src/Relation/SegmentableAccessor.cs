@@ -152,19 +152,19 @@ namespace torneTec.EIF.Datamanager.Base.Relation
           }
           if (!cacheTopNodes.ContainsKey(Address))
           {
-            cacheTopNodes.Add(Address, Function.Segmentable.GetObjects(((IForest<IObjectBase>)Decorated).TopNodes, iDatAddress, iDatAddressEnd, Address));
+            cacheTopNodes.Add(Address, Function.Segmentable.GetObjects(Decorated.TopNodes, iDatAddress, iDatAddressEnd, Address));
           }
           enumerable = cacheTopNodes[Address];
         }
         else
         {
-          enumerable = ((IForest<IObjectBase>)Decorated).TopNodes;
+          enumerable = Decorated.TopNodes;
         }
         // Filtering runs after the cache lookup and is never cached itself. It is recomputed
         // against the slave's current top nodes on every read.
         if (Filter != FilterFlags.None)
         {
-          enumerable = Function.Segmentable.Filter(enumerable, ((IForest<IObjectBase>)iRelSlave).TopNodes, iDatAddress, iDatAddressEnd, GeneratorFunctor, Filter);
+          enumerable = Function.Segmentable.Filter(enumerable, iRelSlave.TopNodes, iDatAddress, iDatAddressEnd, GeneratorFunctor, Filter);
         }
         return enumerable;
       }
@@ -186,17 +186,17 @@ namespace torneTec.EIF.Datamanager.Base.Relation
         var key = Tuple.Create(Address, t);
         if (!cacheChilds.ContainsKey(key))
         {
-          cacheChilds.Add(key, Function.Segmentable.GetObjects(((IForest<IObjectBase>)Decorated).Children(t), iDatAddress, iDatAddressEnd, Address));
+          cacheChilds.Add(key, Function.Segmentable.GetObjects(Decorated.Children(t), iDatAddress, iDatAddressEnd, Address));
         }
         enumerable = cacheChilds[key];
       }
       else
       {
-        enumerable = ((IForest<IObjectBase>)Decorated).Children(t);
+        enumerable = Decorated.Children(t);
       }
       if (Filter != FilterFlags.None)
       {
-        enumerable = Function.Segmentable.Filter(enumerable, ((IForest<IObjectBase>)iRelSlave).Children(t), iDatAddress, iDatAddressEnd, GeneratorFunctor, Filter);
+        enumerable = Function.Segmentable.Filter(enumerable, iRelSlave.Children(t), iDatAddress, iDatAddressEnd, GeneratorFunctor, Filter);
       }
       return enumerable;
     }

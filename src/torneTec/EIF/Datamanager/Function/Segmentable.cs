@@ -34,7 +34,7 @@ namespace torneTec.EIF.Datamanager.Function
         {
             IEnumerable<IObjectBase> _temp_list = GetObjects(iObjectList, iDatAddress, iDatAddressEnd, Address);
             if (_temp_list.Count() == 1)
-                return (IObjectBase)_temp_list.First();
+                return _temp_list.First();
             else
                 return null;
         }
