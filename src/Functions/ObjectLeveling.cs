@@ -63,18 +63,18 @@ public class ObjectLeveling {
 				iCommonParent = iRelParent.Children (iBefore).FirstOrDefault ();
 				IObjectBase tmpBefore = iBefore;
 				IObjectBase tmpIds = iNode;
-				bool max = true;
+				bool climbBefore = true;
 
 				// Climbs one parent level at a time, alternating between the predecessor and the
 				// follower, until both resolve to a level object under the same parent; either
 				// chain reaching null ends the search.
 				while (tmpBefore != null && tmpIds != null) {
-					if (max && tmpBefore != null) {
-						max = false;
+					if (climbBefore && tmpBefore != null) {
+						climbBefore = false;
 						tmpBefore = iRelParent.Children (tmpBefore).FirstOrDefault ();
 						iCommonParent = tmpBefore;
 					} else if (tmpIds != null) {
-						max = true;
+						climbBefore = true;
 						tmpIds = iRelParent.Children (tmpIds).FirstOrDefault ();
 						iCommonParent = tmpIds;
 					} else {

@@ -57,7 +57,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
             #region construct EventHandler delegator
             // Forwards change events of the second relation as this accessor's own, so listeners
             // see changes from both sources.
-            VoidFunctor<torneTec.Common.Foundation.BasicDataStructureInterfaces.IForest<IObjectBase>, torneTec.Common.Foundation.BasicDataStructureInterfaces.ForestChangedEventArgs<IObjectBase>> eH = new VoidFunctor<Common.Foundation.BasicDataStructureInterfaces.IForest<IObjectBase>, Common.Foundation.BasicDataStructureInterfaces.ForestChangedEventArgs<IObjectBase>>((obj, evArgs) => { this.RaiseEvent(obj, evArgs); });
+            VoidFunctor<IForest<IObjectBase>, ForestChangedEventArgs<IObjectBase>> eH = new VoidFunctor<IForest<IObjectBase>, ForestChangedEventArgs<IObjectBase>>((obj, evArgs) => { this.RaiseEvent(obj, evArgs); });
 
             // Subscription to the second relation only happens when the wrapper connects, and
             // unconnecting removes the same handler instance.
@@ -69,7 +69,7 @@ namespace torneTec.EIF.Datamanager.Base.Relation
             // Code to deregister for events on the second relation accessor
             ChangedWrapper.UnConnectFunctor = new VoidFunctor<object>((n) =>
             {
-                iRel2.Changed -= eH; ;
+                iRel2.Changed -= eH;
             });
             #endregion
         }
